@@ -60,7 +60,7 @@ class Cursor
 		spriteBatch.Draw(cursorInfo.image, Match3Piece.getRect(gameLevel, posX, posY, 0, 0), Color.White);
 		spriteBatch.End();
 
-		spriteBatch.Begin(SpriteBlendMode.Additive);
+		spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 		// The alpha comes from the sine modifier scaled to 0..255.
 		spriteBatch.Draw(cursorInfo.image, Match3Piece.getRect(gameLevel, posX, posY, 0, 0), new Color(Color.White, (byte)(modifier.scaleInt(255))));
 		spriteBatch.End();

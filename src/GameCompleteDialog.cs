@@ -36,7 +36,7 @@ class GameCompleteDialog : GameDialog
         base.Update(gameTime, callingScreen, input);
         if (input.buttonHit(Buttons.A) == true)
         {
-            AudioManager.Instance.Manager.playSound("menuClick", 100);
+            Aldanex.Audio.Instance.Manager.playSound("menuClick", 100);
             // The listener is saved before popDialog because hideDialog sets it to null.
             IListener l = listener; 
             callingScreen.popDialog();

@@ -59,7 +59,7 @@ class GameTypeDialog : GameDialog
 
     public override void LoadContent(ContentManager content)
     {
-        hudFont = content.Load<SpriteFont>("Shared/Fonts/mainYellow");
+        hudFont = content.Load<SpriteFont>("Shared/Fonts/MainYellow");
         backGround = content.Load<Texture2D>("Shared/Dialogs/Menu");
 
         tMenu = new Menu("menuSelect", "menuClick");

@@ -12,10 +12,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Media;
 using Aldanex;
 using ProjectMercury;
-using ProjectMercury.Emitters;
-using ProjectMercury.Modifiers;
 using ProjectMercury.Renderers;
-using ProjectMercury.CollisionManagers;
 using Aldanex.Particles;
 using Aldanex.GUI;
 using Aldanex.Input;
@@ -107,6 +104,12 @@ public class Level
 
     public LevelInfo levelInfo{get; protected set;}
     private MintGame mainGame;
+
+    // Stencil states for draw: the first pass writes 1 under each board tile with colour writes
+    // off, the second draws only where the stencil equals 1.
+    static readonly BlendState noColorWrite = new BlendState { ColorWriteChannels = ColorWriteChannels.None };
+    static readonly DepthStencilState stencilWrite = new DepthStencilState { DepthBufferEnable = false, StencilEnable = true, StencilFunction = CompareFunction.Always, StencilPass = StencilOperation.Replace, ReferenceStencil = 1 };
+    static readonly DepthStencilState stencilTest = new DepthStencilState { DepthBufferEnable = false, StencilEnable = true, StencilFunction = CompareFunction.Equal, ReferenceStencil = 1 };
 
     public Level(MintGame game, LevelInfo info)
     {
@@ -393,7 +396,7 @@ public class Level
     {
         blockInfo[] newLevelData = new blockInfo[LEVEL_HEIGHT * LEVEL_WIDTH];
         XmlSerializer x = new XmlSerializer(typeof(blockInfo[]));
-        TextReader reader = new StreamReader("Content\\" + fileName);
+        TextReader reader = new StreamReader(Path.Combine("Content", fileName.Replace('\\', '/')));
         newLevelData = (blockInfo[])x.Deserialize(reader);
         reader.Close();
 
@@ -1099,16 +1102,11 @@ public class Level
     public void draw(SpriteBatch spriteBatch)
     {
         GraphicsDevice graphics = mainGame.GraphicsDevice;
-        graphics.RenderState.StencilEnable=true;
         graphics.Clear(ClearOptions.Stencil, Color.Black, 0, 0);
 
         // First pass writes stencil 1 under each board tile while colour writes are off. The
         // board's shape becomes a stencil mask.
-        spriteBatch.Begin();
-        graphics.RenderState.ColorWriteChannels = ColorWriteChannels.None;
-        graphics.RenderState.StencilFunction = CompareFunction.Always;
-        graphics.RenderState.StencilPass = StencilOperation.Replace;
-        graphics.RenderState.ReferenceStencil = 1;
+        spriteBatch.Begin(SpriteSortMode.Deferred, noColorWrite, null, stencilWrite, null);
         for (int x = 0; x < LEVEL_WIDTH; x++ )
         {
             for (int y = 0; y < LEVEL_HEIGHT; y++)
@@ -1117,12 +1115,9 @@ public class Level
             }
         }
         spriteBatch.End();
-        spriteBatch.Begin();
-                
-        graphics.RenderState.ColorWriteChannels = ColorWriteChannels.All;
         // From here on, only pixels where the stencil equals 1 are drawn, so pieces and reserves
         // above the board are clipped to the board tiles.
-        graphics.RenderState.StencilFunction = CompareFunction.Equal;
+        spriteBatch.Begin(SpriteSortMode.Deferred, null, null, stencilTest, null);
 
 
         for (int x = 0; x < LEVEL_WIDTH; x++)
@@ -1158,7 +1153,7 @@ public class Level
 
         if (drawSheen)
         {
-            spriteBatch.Begin(SpriteBlendMode.Additive,SpriteSortMode.BackToFront,SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.Additive, null, stencilTest, null);
             foreach (Match3Piece p in gamePieces)
             {
                 // This picks one diagonal, where gridX + gridY equals currentSheenX + 13. As
@@ -1170,7 +1165,6 @@ public class Level
             }
             spriteBatch.End();
         }
-        graphics.RenderState.StencilEnable=false;
 
         theHint.draw(spriteBatch, this);
         cursor.draw(spriteBatch);

@@ -22,7 +22,7 @@ class LoadingDialog : GameDialog
     public override void LoadContent(ContentManager content)
     {
         base.LoadContent(content);
-        mainFont = content.Load<SpriteFont>(@"Shared/Fonts/mainYellow");
+        mainFont = content.Load<SpriteFont>(@"Shared/Fonts/MainYellow");
     }
 
     public override void Update(GameTime gameTime, GameScreen callingScreen, InputState input)

@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using Aldanex.Gamestate;
+using Aldanex.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -26,6 +27,7 @@ class MapScreen : GameScreen {
     int slideDir;
     bool sliding;
     int slideDelay;
+    static readonly RasterizerState scissorOn = new RasterizerState { ScissorTestEnable = true };
     public MapScreen(MintGame game) :base(game) {
         selX = 0;
         selY = 0;
@@ -159,11 +161,9 @@ class MapScreen : GameScreen {
         // The scissor state is saved so the clip can be put back before the title and level name
         // are drawn.
         Rectangle scrissor = this.mainGame.GraphicsDevice.ScissorRectangle;
-        bool scissorEnable = this.mainGame.GraphicsDevice.RenderState.ScissorTestEnable;
         // Clips the thumbnails to the picker window, so rows sliding out of view are cut off.
         this.mainGame.GraphicsDevice.ScissorRectangle = new Rectangle(200, 130, 900, 460);
-        this.mainGame.GraphicsDevice.RenderState.ScissorTestEnable = true;
-        spriteBatch.Begin();
+        spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, scissorOn);
         for (int i = 0; i < 2; i++) {
             for (int j = 0; j < Game1.instance.gameLevels.levelCount/2; j++) {
                 LevelInfo l = Game1.instance.gameLevels[j*2+i];
@@ -193,7 +193,6 @@ class MapScreen : GameScreen {
         spriteBatch.Draw(levelSelect, new Rectangle(215 + selX * 500, 130 + 10 + selY * vDiff, 350, 215), Color.White);
         spriteBatch.End();
         this.mainGame.GraphicsDevice.ScissorRectangle = scrissor;
-        this.mainGame.GraphicsDevice.RenderState.ScissorTestEnable = scissorEnable;
         spriteBatch.Begin();
         spriteBatch.DrawString(titleFont, "LEVEL SELECT", new Vector2(640 - titleFont.MeasureString("LEVEL SELECT").X / 2, 50), Color.White);
         spriteBatch.DrawString(levelFont, title, new Vector2(640 - levelFont.MeasureString(title).X / 2, 620), Color.White);

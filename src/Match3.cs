@@ -89,7 +89,7 @@ class Match3 : GameScreen
             return;
 
         completeFont = content.Load<SpriteFont>("Shared\\Fonts\\largeFont");
-        mainFont = content.Load<SpriteFont>("Shared\\Fonts\\mainYellow");
+        mainFont = content.Load<SpriteFont>("Shared\\Fonts\\MainYellow");
 
         backDrop = content.Load<Texture2D>("Match3/Backs/spacePlain");
 

@@ -104,7 +104,7 @@ class SplashScreen : GameScreen
         mainGame.loadDialogContent();
         mainGame.audioComponent.loadSongs();
 
-        ParticleManager.Instance.Manager.initPool("explode", 0);
+        Aldanex.Particles.Instance.Manager.initPool("explode", 0);
         loadDone = true;
     }
 }

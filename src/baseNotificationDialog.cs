@@ -76,7 +76,7 @@ class baseNotificationDialog : Aldanex.Gamestate.GameDialog
         // The static art is loaded once and shared by all dialogs. A non-null font is taken to
         // mean the background has loaded as well.
         if (mainFont != null) return;
-        mainFont = content.Load<SpriteFont>("Shared/Fonts/mainYellow");
+        mainFont = content.Load<SpriteFont>("Shared/Fonts/MainYellow");
 
         backGround = content.Load<Texture2D>("Shared/Dialogs/Menu");
     }

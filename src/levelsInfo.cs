@@ -314,7 +314,7 @@ public class levelsInfo
     {
         foreach (LevelInfo li in _levels)
         {
-            if (System.IO.File.Exists("Content\\" + li.maskFile + "_preview.xnb"))
+            if (System.IO.File.Exists(("Content/" + li.maskFile + "_preview.xnb").Replace('\\', '/')))
             {
                 li.levelThumb = content.Load<Texture2D>(li.maskFile + "_preview");
             }

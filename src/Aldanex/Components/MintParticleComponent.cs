@@ -110,7 +110,7 @@ namespace Aldanex.Components
             pRenderer.LoadContent(Game.Content);
 
             ParticleEffect effect = new ParticleEffect();
-            effect = Game.Content.Load<ParticleEffect>(@"shared\particles\blockExplodeGravity");
+            effect = Game.Content.Load<ParticleEffect>(@"Shared\Particles\blockExplodeGravity");
             effect.LoadContent(Game.Content);
             effect.Initialise();
             // Only "explode" is registered. createEffect throws for any other name, and initPool

@@ -85,7 +85,7 @@ namespace Aldanex.GUI
 				return;
 			}
 
-			renderTarget = new RenderTarget2D(device, (int)_size.X * 2, (int)_size.Y * 2, 1, SurfaceFormat.Color);
+			renderTarget = new RenderTarget2D(device, (int)_size.X * 2, (int)_size.Y * 2, false, SurfaceFormat.Color, DepthFormat.None);
 		}
 
 		void calculatePerspective()
@@ -234,17 +234,17 @@ namespace Aldanex.GUI
 				return;
 			}
 
-			device.SetRenderTarget(0, renderTarget);
+			device.SetRenderTarget(renderTarget);
 
-			device.Clear(ClearOptions.Target, Color.TransparentBlack, 1, 0);
+			device.Clear(ClearOptions.Target, Color.Transparent, 1, 0);
 
 			//Draw into the render target
 			avatarRenderer.Draw(finalBoneTransforms, idleAnimation.Expression);
 
-			device.SetRenderTarget(0, null);
+			device.SetRenderTarget(null);
 
 			//Get image data that we can draw
-			renderOutput = renderTarget.GetTexture();
+			renderOutput = renderTarget;
 		}
 	}
 }

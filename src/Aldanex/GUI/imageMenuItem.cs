@@ -99,6 +99,7 @@ namespace Aldanex.GUI
         /// </summary>
         public static imageMenuItem create(string fileName, ContentManager content)
         {
+            fileName = fileName.Replace('\\', Path.DirectorySeparatorChar);
             if (!fileName.StartsWith(content.RootDirectory + Path.DirectorySeparatorChar))
             {
                 fileName = content.RootDirectory + Path.DirectorySeparatorChar + fileName;
@@ -109,7 +110,9 @@ namespace Aldanex.GUI
                 throw new InvalidOperationException("resource file does not exist");
             }
 
-            Texture2D newTexture = content.Load<Texture2D>(fileName);
+            // The content manager puts its root in front of the name itself.
+            string assetName = fileName.Substring(content.RootDirectory.Length + 1);
+            Texture2D newTexture = content.Load<Texture2D>(assetName);
             Texture2D newSelTexture = null;
             Texture2D newClickTexture = null;
 
@@ -117,12 +120,12 @@ namespace Aldanex.GUI
             // "yesClicked.xnb".
             if(File.Exists(fileName + "Selected.xnb"))
             {
-                newSelTexture = content.Load<Texture2D>(fileName + "Selected");
+                newSelTexture = content.Load<Texture2D>(assetName + "Selected");
             }
 
             if (File.Exists(fileName + "Clicked.xnb"))
             {
-                newClickTexture = content.Load<Texture2D>(fileName + "Clicked");
+                newClickTexture = content.Load<Texture2D>(assetName + "Clicked");
             }
 
             imageMenuItem tem = new imageMenuItem();

@@ -47,23 +47,14 @@ namespace Aldanex.Gamestate
             // Get the current display mode
             SurfaceFormat currentSurface = adapter.CurrentDisplayMode.Format;
 
-            // Try to find a stencil mode that works. Some hardware may not support / report the correct one
-            //  so try a few different ones
-            if (adapter.CheckDepthStencilMatch(DeviceType.Hardware, currentSurface, currentSurface, DepthFormat.Depth24Stencil8))
+            // Try to find a stencil mode that works. Depth24Stencil8 is the one format with a
+            //  stencil that the 4.0 API offers
+            SurfaceFormat selectedSurface;
+            DepthFormat selectedDepth;
+            int selectedMultiSample;
+            if (adapter.QueryRenderTargetFormat(GraphicsProfile.HiDef, currentSurface, DepthFormat.Depth24Stencil8, 0, out selectedSurface, out selectedDepth, out selectedMultiSample) && selectedDepth == DepthFormat.Depth24Stencil8)
             {
                 return DepthFormat.Depth24Stencil8;
-            }
-            if (adapter.CheckDepthStencilMatch(DeviceType.Hardware, currentSurface, currentSurface, DepthFormat.Depth24Stencil8Single))
-            {
-                return DepthFormat.Depth24Stencil8Single;
-            }
-            if (adapter.CheckDepthStencilMatch(DeviceType.Hardware, currentSurface, currentSurface, DepthFormat.Depth24Stencil4))
-            {
-                return DepthFormat.Depth24Stencil4;
-            }
-            if (adapter.CheckDepthStencilMatch(DeviceType.Hardware, currentSurface, currentSurface, DepthFormat.Depth15Stencil1))
-            {
-                return DepthFormat.Depth15Stencil1;
             }
 
             // We couldn't find a single stencil mode that was valid. Throw an exception to let

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using M3Game;
-using Match3Game.GridStuff;
 
 namespace Match3Game.GUI
 {

@@ -5,7 +5,7 @@ namespace Aldanex.GUI.Modifiers
     /// <summary>
     /// Maps positions and sizes through a changing scale that update advances and reset restores.
     /// </summary>
-    interface IGUIModifier
+    public interface IGUIModifier
     {
         void reset();
 
