@@ -1091,9 +1091,9 @@ public class Level
             foreach (Match3Piece p in r)
             {
                 // Each piece scores 100 plus 20 for every piece past the third in its run, plus
-                // the cascade bonus. A run of 5 with two combined runs gives 100 + 60 + 50 = 210
+                // the cascade bonus. A run of 5 with two combined runs gives 100 + 40 + 50 = 190
                 // per piece.
-                p.dieScore = ((r.Count - 2) * 20 + combineScore) + 100;
+                p.dieScore = ((r.Count - 3) * 20 + combineScore) + 100;
                 decals.Add(new TextDecal(decalFont, new Vector2(p.xPosition + LevelOffsetX + 32.5f, p.yPosition + LevelOffsetY), new Vector2(0f, -30f), 1000, 100, p.dieScore.ToString()));
             }
         }
