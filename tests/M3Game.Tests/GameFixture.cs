@@ -73,12 +73,75 @@ public class TestGame : Game1
         Assert.True(condition(), "condition not reached");
     }
 
+    public static object Get(object target, string name)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+            if (f != null) return f.GetValue(target);
+            PropertyInfo p = t.GetProperty(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+            if (p != null) return p.GetValue(target);
+        }
+        throw new MissingMemberException(name);
+    }
+
+    public static object Call(object target, string name, params object[] args)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            MethodInfo m = t.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+            if (m != null) return m.Invoke(target, args);
+        }
+        throw new MissingMethodException(name);
+    }
+
+    /// <summary>The text of the top dialog when it is an OK or Yes/No dialog.</summary>
+    public string TopText
+    {
+        get { baseNotificationDialog d = TopDialog as baseNotificationDialog; return d == null ? null : string.Join(" ", d.text.Split(new[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries)); }
+    }
+
+    /// <summary>
+    /// Goes to the title screen and answers the storage question, if it is asked, with Yes.
+    /// </summary>
+    public void Title()
+    {
+        // Lets a music change still under way finish first.
+        Step(60);
+        changeScreen("titlescreen", null);
+        Step(2);
+        if (TopDialog is YesNoDialog)
+            Press(Keys.A);
+        StepUntil(() => TopDialog is MainDialog);
+        // The menu keeps its selection between visits: back to Start.
+        Press(Keys.Up, Keys.Up, Keys.Up);
+    }
+
+    /// <summary>Starts a level as the level select does, then waits for play.</summary>
+    internal Match3 Play(int levelIndex, bool infinite)
+    {
+        Title();
+        Match3 m3 = (Match3)getScreen("m3game");
+        m3.infiniteMode = infinite;
+        gameLevels.currentLevelIndex = levelIndex;
+        changeScreen("m3game", null);
+        StepUntil(() => Get(m3, "screenSate").ToString() == "playing");
+        return m3;
+    }
+
+    internal Level Level(Match3 m3)
+    {
+        return (Level)Get(m3, "gameLevel");
+    }
+
+    /// <summary>Whether Exit was called: the run loop would close the game on its next tick.</summary>
     public bool ExitRequested
     {
-        get
+        get { return (bool)Get(this, "_shouldExit"); }
+        set
         {
-            object platform = typeof(Game).GetProperty("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
-            return (int)platform.GetType().GetField("_isExiting", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(platform) > 0;
+            typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, value);
+            typeof(Game).GetField("_suppressDraw", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, value);
         }
     }
 }
@@ -116,6 +179,9 @@ public class GameFixture : IDisposable
                         game = new TestGame();
                         // Initialises the game and begins the run on the splash screen.
                         game.RunOneFrame();
+                        // The splash screen loads the rest on its thread, then shows the start screen.
+                        game.StepUntil(() => game.Screen is StartScreen);
+                        game.Press(Keys.Space);
                     }
                     result = call(game);
                 }
