@@ -158,7 +158,8 @@ public class JobTests
             g.Press(Keys.Up, Keys.Left);
             Assert.Equal(new Point(0, 6), new Point(cursor.posX, cursor.posY));
 
-            level = g.Level(g.Play(0, false));
+            Match3 m3 = g.Play(0, false);
+            level = g.Level(m3);
             Settle(g, level);
             TestGame.Call(level, "getValidMoves");
             object move = ((System.Collections.IList)TestGame.Get(level, "possibleMoves"))[0];
@@ -167,6 +168,11 @@ public class JobTests
             g.Press(Keys.A, toward, Keys.A);
             Settle(g, level);
             Assert.True(level.currentScore >= 300);
+            g.Step(2);
+            Assert.Equal(level.currentScore, ((Match3Game.GUI.FuelGauge)TestGame.Get(m3, "fuelGauge")).progress);
+            g.Press(Keys.X);
+            g.Step(2);
+            Assert.NotEqual(direction.none, ((hint)TestGame.Get(level, "theHint")).cDir);
 
             // A swap that makes no run goes back.
             int score = level.currentScore;
