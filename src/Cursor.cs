@@ -54,6 +54,9 @@ class Cursor
 
 	public void draw(SpriteBatch spriteBatch)
 	{
+		if (!visible)
+			return;
+
 		// The tile is drawn twice: once normally, then again additively with the pulsing alpha to
 		// make a glow.
 		spriteBatch.Begin();

@@ -90,7 +90,11 @@ public class Level
         get { return cursor.posY; }
         set { cursor.posY = value; }
     }
-    public bool drawCursor { get; set; }
+    public bool drawCursor
+    {
+        get { return cursor.visible; }
+        set { cursor.visible = value; }
+    }
     
     private Match3Piece selected;
 

@@ -206,6 +206,7 @@ public class JobTests
             Level level = g.Level(m3);
             typeof(Level).GetProperty("currentScore").SetValue(level, level.targetScore);
             g.StepUntil(() => g.TopDialog is LevelCompleteDialog);
+            Assert.False(((Cursor)TestGame.Get(level, "cursor")).visible);
             Assert.True(g.gameLevels[1].unlocked);
             g.StepUntil(() => g.Level(m3) != level && TestGame.Get(m3, "screenSate").ToString() == "playing");
             Assert.Equal(2, g.Level(m3).levelNumber);
