@@ -97,6 +97,12 @@ public class LevelRuleTests
             Assert.Empty(Moves(level));
             level.unFreeze(2, 6);
             Assert.NotNull(level.getSelectableGameGrid(2, 6));
+            // A piece dying on a frozen cell thaws it.
+            cells[4, 4].frozen = true;
+            Match3Piece dying = level.getGameGrid(4, 4);
+            dying.kill();
+            dying.update(60, level);
+            Assert.False(level.isFrozen(4, 4));
 
             // Off the board: masked, never frozen, never passable, never held.
             Assert.True(level.isMasked(-1, 0) && level.isMasked(13, 0) && level.isMasked(0, 8));
