@@ -17,7 +17,8 @@ using Xunit;
 /// </summary>
 public class TestGame : Game1
 {
-    static readonly List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+    /// <summary>The keys MonoGame's keyboard state reports as held.</summary>
+    public static readonly List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
     static readonly MethodInfo runQueued = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
     TimeSpan total;
 

@@ -25,7 +25,7 @@ public class GameRuleTests
         this.fixture = fixture;
     }
 
-    static readonly List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+    static readonly List<Keys> keys = TestGame.keys;
     static readonly GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
 
     [Fact]
