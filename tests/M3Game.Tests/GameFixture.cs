@@ -150,6 +150,8 @@ public class TestGame : Game1
 public class GameFixture : IDisposable
 {
     public static readonly string SaveRoot = Path.Combine(Path.GetTempPath(), "m3game-tests-" + Environment.ProcessId);
+    /// <summary>The container the game saves into, on player one's device.</summary>
+    public static readonly string SaveContainer = Path.Combine(SaveRoot, "M3Game", "Player1", "SpacePopperData");
     readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
     readonly Thread thread;
     TestGame game;

@@ -25,7 +25,7 @@ public class JobTests
 
     static string SavedLevels()
     {
-        return File.ReadAllText(Path.Combine(GameFixture.SaveRoot, "M3Game", "Player1", "SpacePopperData", "levelData.xml"));
+        return File.ReadAllText(Path.Combine(GameFixture.SaveContainer, "levelData.xml"));
     }
 
     [Fact]
@@ -313,7 +313,7 @@ public class JobTests
             Assert.IsType<OptionsDialog>(g.TopDialog);
             g.Press(Keys.Down, Keys.A);
             Assert.IsType<MainDialog>(g.TopDialog);
-            string saved = File.ReadAllText(Path.Combine(GameFixture.SaveRoot, "M3Game", "Player1", "SpacePopperData", "userData.xml"));
+            string saved = File.ReadAllText(Path.Combine(GameFixture.SaveContainer, "userData.xml"));
             Assert.Contains("<volume>60</volume>", saved);
             Assert.Contains("<sound>80</sound>", saved);
             g.audioComponent.soundVolume = 70;

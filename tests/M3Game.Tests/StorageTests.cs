@@ -9,7 +9,7 @@ using Xunit;
 [Collection("game")]
 public class StorageTests
 {
-    static readonly string container = Path.Combine(GameFixture.SaveRoot, "M3Game", "Player1", "SpacePopperData");
+    static readonly string container = GameFixture.SaveContainer;
     readonly GameFixture fixture;
 
     public StorageTests(GameFixture fixture)
