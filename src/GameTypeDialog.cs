@@ -107,6 +107,9 @@ class GameTypeDialog : GameDialog
             callingScreen.popDialog();
         }
 
+        // Keeps the game paused every frame, so the main menu below takes none of this input.
+        callingScreen.mainGame.paused = true;
+
     }
 
     public override void Draw(SpriteBatch spriteBatch)

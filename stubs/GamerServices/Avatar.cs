@@ -28,7 +28,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
     }
 
-    public class AvatarRenderer
+    public class AvatarRenderer : IDisposable
     {
         public const int BoneCount = 71;
 
@@ -46,6 +46,10 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         public void Draw(IList<Matrix> bones, AvatarExpression expression)
+        {
+        }
+
+        public void Dispose()
         {
         }
     }

@@ -36,8 +36,7 @@ public class GameRuleTests
             GameScreen screen = new GameScreen(g);
             Assert.Throws<InvalidOperationException>(() => g.registerDialog("x", null));
             Assert.Throws<InvalidOperationException>(() => g.registerDialog("", new GameDialog()));
-            // The duplicate check looks at the screens' names.
-            Assert.Throws<InvalidOperationException>(() => g.registerDialog("m3game", new GameDialog()));
+            Assert.Throws<InvalidOperationException>(() => g.registerDialog("help", new GameDialog()));
             Assert.Throws<InvalidOperationException>(() => g.addScreen(screen, "m3game"));
             Assert.Throws<InvalidOperationException>(() => g.changeScreen("nowhere", null));
             Assert.Throws<InvalidOperationException>(() => screen.pushDialog("nowhere"));
@@ -55,7 +54,41 @@ public class GameRuleTests
             Assert.Same(help, screen.popDialog());
             Assert.False(help.active);
             Assert.Null(screen.popDialog());
+
+            // Every frame updates the whole stack from the top down, and the dialogs above the
+            // highest opaque one are drawn over it.
+            screen.init();
+            CountingDialog lower = new CountingDialog(true), opaque = new CountingDialog(false), top = new CountingDialog(true);
+            screen.pushDialog(lower);
+            screen.pushDialog(opaque);
+            screen.pushDialog(top);
+            g.paused = false;
+            screen.update(frame);
+            screen.update(frame);
+            Assert.Equal(2, lower.updates);
+            screen.drawDialogs();
+            Assert.Equal(new[] { 0, 1, 1 }, new[] { lower.draws, opaque.draws, top.draws });
         });
+    }
+
+    class CountingDialog : GameDialog
+    {
+        public int updates, draws;
+
+        public CountingDialog(bool below)
+        {
+            drawBelow = below;
+        }
+
+        public override void Update(GameTime gameTime, GameScreen callingScreen, InputState input)
+        {
+            updates++;
+        }
+
+        public override void Draw(SpriteBatch spriteBatch)
+        {
+            draws++;
+        }
     }
 
     [Fact]
@@ -128,6 +161,12 @@ public class GameRuleTests
             press(Keys.A);
             Assert.Equal("a", menu.getActivated(false));
             Assert.Equal(0, menu.getNext(0, -1));
+
+            // Taking away the selected last item leaves the selection in the menu.
+            press(Keys.Down);
+            menu.removeMenuItem("c");
+            press(Keys.A);
+            Assert.Equal("a", menu.getActivated(false));
         });
     }
 
@@ -183,6 +222,21 @@ public class GameRuleTests
             audio.stopMusic(0);
             g.Step(2);
             Assert.Equal(MediaState.Stopped, MediaPlayer.State);
+
+            // The stopped track starts again when asked for, muted music plays at 0 and muted
+            // sounds don't play.
+            audio.playMusic("sea", 0);
+            g.Step(2);
+            Assert.Equal(MediaState.Playing, MediaPlayer.State);
+            audio.musicMute = true;
+            g.Step(2);
+            Assert.Equal(0f, MediaPlayer.Volume);
+            audio.musicMute = false;
+            int played = (int)TestGame.Get(audio, "cCount");
+            audio.soundMute = true;
+            audio.playSound("blockLand");
+            audio.soundMute = false;
+            Assert.Equal(played, TestGame.Get(audio, "cCount"));
             g.Title();
         });
     }
@@ -213,6 +267,17 @@ public class GameRuleTests
             }
             WaitFor(() => group.Count == 0);
             Assert.Equal(2, pool.Count);
+
+            // An instance that died comes out of the pool alive and plays.
+            particles.fireEffect("explode", new Vector2(100, 100), 50, "test");
+            particles.fireEffect("explode", new Vector2(100, 100), 50, "test");
+            particleEffectInstance recycled = (particleEffectInstance)group[1];
+            Assert.Same(fired, recycled);
+            particles.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)), "test");
+            WaitFor(() => recycled.effect.ActiveParticlesCount > 0);
+            // The worker holds the group's lock for the whole update.
+            lock (group)
+                Assert.True(group.Contains(recycled));
 
             particles.fireEffect("explode", Vector2.Zero, 1000, "test");
             particles.Clear("test");

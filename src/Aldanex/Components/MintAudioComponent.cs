@@ -232,8 +232,8 @@ namespace Aldanex.Components
             // Millisecond clock used only for the sound-effect rate limits in cueDelays.
             cueTime += gameTime.ElapsedGameTime.Milliseconds;
         
-            // Example: musicVol 0.7, fade 0.5, coefficient 0.35 gives 0.1225.
-            float mVol = MathHelper.Clamp(musicVol * currentMusicFadeVol * musCoeff,0.0f,1.0f) ;
+            // Example: musicVol 0.7, fade 0.5, coefficient 0.35 gives 0.1225. Muted music plays at 0.
+            float mVol = musicMute ? 0.0f : MathHelper.Clamp(musicVol * currentMusicFadeVol * musCoeff,0.0f,1.0f) ;
    
             // MediaPlayer.Volume is only written when the value changes, not every frame.
             if ( oFinalMusicVol != mVol ) MediaPlayer.Volume = mVol;
@@ -325,15 +325,16 @@ namespace Aldanex.Components
         }
         public void playMusic(string name, int fadeinMillis)
         {
-            // Requesting the track already selected does nothing, even if it was stopped.
-            if (currentSong == name) return;
+            // Requesting the track already playing does nothing, unless it is fading out.
+            if (currentSong == name && MediaPlayer.State == MediaState.Playing && currentFade != FadeStyle.outof) return;
 
             if (MediaPlayer.State == MediaState.Playing)
             {
                  // The given time is split evenly: half to fade out the old track, half to fade in
-                 // the new one. Example: 2000 gives 1000 each.
+                 // the new one. Example: 2000 gives 1000 each. The fade-out starts from the volume
+                 // a fade under way has reached.
                  fadeTime = fadeinMillis/2;
-                currentFadeTime = 0;
+                currentFadeTime = (int)((1.0f - currentMusicFadeVol) * fadeTime);
                 nextSong = name;
                 currentFade = FadeStyle.changing;
             }
@@ -418,6 +419,8 @@ namespace Aldanex.Components
         /// <param name="delayMills">Least milliseconds interval between repeats of this sound.</param>
         public void playSound(string sound, int delayMills)
         {
+            if (soundMute)
+                return;
             // Unseen sounds start with a next-allowed time of 0, so they play on first request
             // once cueTime is above 0.
             if (!cueDelays.ContainsKey(sound))

@@ -132,43 +132,47 @@ namespace Aldanex.Components
                 return;
             }
 
-            // Resizing keeps existing instances. Shrinking removes idle ones from the front, but
-            // instances that are in use come back only while the pool has room.
-            if (pools.ContainsKey(effect))
+            // The worker hands instances back to the pool under this lock.
+            lock (pools)
             {
-                // already there? nothing to do!
-                if (pools[effect].poolSize == poolSize)
-                    return;
-
-                //too few? add some new ones!
-                if (pools[effect].poolSize < poolSize)
+                // Resizing keeps existing instances. Shrinking removes idle ones from the front,
+                // but instances that are in use come back only while the pool has room.
+                if (pools.ContainsKey(effect))
                 {
-                    for (int i = 0; i < (poolSize - pools[effect].poolSize); i++)
+                    // already there? nothing to do!
+                    if (pools[effect].poolSize == poolSize)
+                        return;
+
+                    //too few? add some new ones!
+                    if (pools[effect].poolSize < poolSize)
                     {
-                        // Each pooled instance gets its own deep copy, so running instances never
-                        // share particle state with the template.
+                        for (int i = 0; i < (poolSize - pools[effect].poolSize); i++)
+                        {
+                            // Each pooled instance gets its own deep copy, so running instances
+                            // never share particle state with the template.
+                            particleEffectInstance newInstance = new particleEffectInstance { effect = templates[effect].DeepCopy(), lifeLeft = 0, effectName = effect, position = Vector2.Zero };
+                            newInstance.effect.Initialise();
+                            pools[effect].instances.Add(newInstance);
+                        }
+                    }
+                    else //too many? remove 'em!
+                    {
+                        for (int i = 0; i < (pools[effect].poolSize - poolSize) && pools[effect].instances.Count > 0; i++)
+                        {
+                            pools[effect].instances.Remove(pools[effect].instances[0]);
+                        }
+                    }
+
+                    pools[effect].poolSize = poolSize;
+                }
+                else //make a new one!
+                {
+                    pools[effect] = new particlePool(poolSize);
+                    for (int i = 0; i < poolSize; i++)
+                    {
                         particleEffectInstance newInstance = new particleEffectInstance { effect = templates[effect].DeepCopy(), lifeLeft = 0, effectName = effect, position = Vector2.Zero };
-                        newInstance.effect.Initialise();
                         pools[effect].instances.Add(newInstance);
                     }
-                }
-                else //too many? remove 'em!
-                {
-                    for (int i = 0; i < (pools[effect].poolSize - poolSize) && pools[effect].instances.Count > 0; i++)
-                    {
-                        pools[effect].instances.Remove(pools[effect].instances[0]);
-                    }
-                }
-
-                pools[effect].poolSize = poolSize;
-            }
-            else //make a new one!
-            {
-                pools[effect] = new particlePool(poolSize);
-                for (int i = 0; i < poolSize; i++)
-                {
-                    particleEffectInstance newInstance = new particleEffectInstance { effect = templates[effect].DeepCopy(), lifeLeft = 0, effectName = effect, position = Vector2.Zero };
-                    pools[effect].instances.Add(newInstance);
                 }
             }
         }
@@ -179,8 +183,8 @@ namespace Aldanex.Components
         }
 
         /// <summary>
-        /// Groups are created on first use. The dictionary itself is not locked, so new groups
-        /// should only be added from the main thread.
+        /// Groups are created on first use, under a lock on the dictionary, because the worker
+        /// looks groups up in it. New groups should only be added from the main thread.
         /// </summary>
         public void fireEffect(string effect, Vector2 _position, int life, string group)
         {
@@ -188,7 +192,10 @@ namespace Aldanex.Components
 
             if (!instances.ContainsKey(group))
             {
-                instances[group] = new List<particleEffectInstance>();
+                lock (instances)
+                {
+                    instances[group] = new List<particleEffectInstance>();
+                }
             }
 
             lock (instances[group])
@@ -204,7 +211,10 @@ namespace Aldanex.Components
 
             if (!instances.ContainsKey(group))
             {
-                instances[group] = new List<particleEffectInstance>();
+                lock (instances)
+                {
+                    instances[group] = new List<particleEffectInstance>();
+                }
             }
 
             lock (instances[group])
@@ -229,20 +239,24 @@ namespace Aldanex.Components
                 throw new InvalidOperationException("Cannot have a negative lifetime");
             }
 
-            // if we have one already in our pool, use it, otherwise create a new one!
+            // if we have one already in our pool, use it, otherwise create a new one! The pool is
+            // locked as the worker locks it when it hands instances back.
             particleEffectInstance instance = null;
-            if (pools.ContainsKey(effect) && pools[effect].instances.Count > 0)
+            lock (pools)
             {
-                instance = pools[effect].instances[0];
-                pools[effect].instances.RemoveAt(0);
-                // The dead flag is not reset here. A recycled instance that died earlier is
-                // removed again on its first update.
-                instance.lifeLeft = life;
-                instance.position = _position;
-            }
-            else
-            {
-                instance = new particleEffectInstance { effect = templates[effect].DeepCopy(), lifeLeft = life, effectName = effect, position = _position};
+                if (pools.ContainsKey(effect) && pools[effect].instances.Count > 0)
+                {
+                    instance = pools[effect].instances[0];
+                    pools[effect].instances.RemoveAt(0);
+                    // A recycled instance died earlier, so it comes back to life here.
+                    instance.dead = false;
+                    instance.lifeLeft = life;
+                    instance.position = _position;
+                }
+                else
+                {
+                    instance = new particleEffectInstance { effect = templates[effect].DeepCopy(), lifeLeft = life, effectName = effect, position = _position};
+                }
             }
             
             instance.effect.Initialise();
@@ -315,15 +329,19 @@ namespace Aldanex.Components
 
                 foreach (command cmd in currentCommands)
                 {
-                    switch (cmd.cmd)
+                    // Holds the dictionary's lock, so a new group isn't added while this looks up.
+                    lock (instances)
                     {
-                        case qCommand.update:
-                            updateGroup(cmd.group, cmd.gameTime);
-                            break;
+                        switch (cmd.cmd)
+                        {
+                            case qCommand.update:
+                                updateGroup(cmd.group, cmd.gameTime);
+                                break;
 
-                        case qCommand.clear:
-                            clearGroup(cmd.group);
-                            break;
+                            case qCommand.clear:
+                                clearGroup(cmd.group);
+                                break;
+                        }
                     }
 
                 }

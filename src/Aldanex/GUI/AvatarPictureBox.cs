@@ -59,12 +59,12 @@ namespace Aldanex.GUI
 				return _size;
 			}
 
-			// Changing the size rebuilds the aspect ratio and the render target. The projection is
-			// only built in loadContent, so resizing after that keeps the old aspect.
+			// Changing the size rebuilds the aspect ratio, the projection and the render target.
 			set
 			{
 				_size = value;
 				calculatePerspective();
+				projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, aspect, 0.01f, 200.0f);
 				generateRenderTarget();
 			}
 		}
@@ -132,6 +132,10 @@ namespace Aldanex.GUI
 				avatarDescription = AvatarDescription.CreateRandom();
 			}
 
+			if (avatarRenderer != null)
+			{
+				avatarRenderer.Dispose();
+			}
 			avatarRenderer = new AvatarRenderer(avatarDescription);
 		}
 
@@ -239,7 +243,7 @@ namespace Aldanex.GUI
 			device.Clear(ClearOptions.Target, Color.Transparent, 1, 0);
 
 			//Draw into the render target
-			avatarRenderer.Draw(finalBoneTransforms, idleAnimation.Expression);
+			avatarRenderer.Draw(finalBoneTransforms, celebrating ? winAnimation.Expression : idleAnimation.Expression);
 
 			device.SetRenderTarget(null);
 

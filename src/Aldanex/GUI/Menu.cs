@@ -78,6 +78,9 @@ namespace Aldanex.GUI
                 
 
             items.Remove(name);
+            // The selection stays in the menu when its last item goes.
+            if (selectedIndex > 0 && selectedIndex >= items.Count)
+                selectedIndex = items.Count - 1;
         }
 
         /// <summary>
@@ -156,18 +159,17 @@ namespace Aldanex.GUI
         {
             int h = 0;
             foreach (IMenuItem item in items.Values)
-                h += vSpacing + item.Height;
+                if (item.visible)
+                    h += vSpacing + item.Height;
 
-            // Spacing only goes between items, so one trailing spacing is removed; an empty menu
-            // gives minus vSpacing.
+            // Only visible items are placed. Spacing only goes between items, so one trailing
+            // spacing is removed; a menu with none gives minus vSpacing.
             return h - vSpacing;
 
         }
         private void vAlignMenu(Rectangle menuRect)
         {
             int height = this.height();
-            // Height includes hidden items, so centring leaves room for them even though they are
-            // not placed.
             int y = centerV?menuRect.Height/2 - height/2:vOffset;
             foreach (IMenuItem item in items.Values)
             {
@@ -205,10 +207,9 @@ namespace Aldanex.GUI
             this.activated = false;
             this.startActivated = false;
             
-            // If the selected item has been hidden, jumps to the first visible item after index 0,
-            // which skips index 0 itself.
+            // If the selected item has been hidden, jumps to the first visible item.
             if(!items.Values.ElementAt(selectedIndex).visible)
-                selectedIndex = getNext(0 , 1);
+                selectedIndex = items.Values.ElementAt(0).visible ? 0 : getNext(0 , 1);
 
 
             MenuAction action = MenuAction.nothing;

@@ -79,6 +79,8 @@ namespace Aldanex.GUI
             setTextures(_imageTexture, null, null);
 
             pulse = new SinModifier(1, 0);
+
+            visible = true;
         }
 
         ~imageMenuItem()
@@ -214,7 +216,8 @@ namespace Aldanex.GUI
                 drawtexture = imageSelTexture;
             }
 
-            spriteBatch.Draw(drawtexture, drawPosition, null, Color.White, 0, orig, 1, SpriteEffects.None, 0);
+            // The selected item is drawn at the pulsing scale from update.
+            spriteBatch.Draw(drawtexture, drawPosition, null, Color.White, 0, orig, amSelected ? scale : 1, SpriteEffects.None, 0);
         }
 	}
 }

@@ -82,9 +82,9 @@ namespace Aldanex.GUI {
             Texture2D _right = content.Load<Texture2D>(fileName + "_right");
             Texture2D _slider = content.Load<Texture2D>(fileName + "_slider");
             Texture2D _sliderSel = null;
-            // The path is checked on disk with the .xnb suffix, relative to the working directory,
-            // before the optional texture is loaded.
-            if (File.Exists(fileName + "_sel.xnb")) {
+            // The path is checked on disk with the .xnb suffix, under the content root, before
+            // the optional texture is loaded.
+            if (File.Exists(Path.Combine(content.RootDirectory, fileName + "_sel.xnb").Replace('\\', '/'))) {
                 _sliderSel = content.Load<Texture2D>(fileName + "_sel");
             }
             sliderMenuItem sMI = new sliderMenuItem(_back, _left, _right, _slider, _sliderSel, text);

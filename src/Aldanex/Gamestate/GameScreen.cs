@@ -69,8 +69,8 @@ namespace Aldanex.Gamestate
         }
 
         /// <summary>
-        /// Set whenever the stack changes, so update stops looping over a changed list. It is never
-        /// cleared again here.
+        /// Set whenever the stack changes, so update stops looping over a changed list. update
+        /// clears it before each pass.
         /// </summary>
         private bool dialogStackChanged;
 
@@ -186,6 +186,7 @@ namespace Aldanex.Gamestate
             {
                 // Updates from the top down. Stops if a dialog changed the stack or paused the
                 // game.
+                dialogStackChanged = false;
                 for (int i = activeDialogs.Count - 1; i >= 0; i--)
                 {
                     activeDialogs.ElementAt(i).Update(gameTime, this, input.playerInputs[LogicalGamerIndex.One]);
@@ -221,8 +222,6 @@ namespace Aldanex.Gamestate
             for (int i = firstDraw; i < activeDialogs.Count; i++)
             {
                 activeDialogs[i].Draw(spriteBatch);
-                if (!activeDialogs[i].drawBelow)
-                    break;
             }
         }
 

@@ -171,7 +171,7 @@ namespace Aldanex.Gamestate
         }
 
         /// <summary>
-        /// Rejects null and "" names. The duplicate check looks in screens, not dialogs.
+        /// Rejects null and "" names, and a name another dialog already has.
         /// </summary>
         public void registerDialog(String name, GameDialog newDialog)
         {
@@ -179,7 +179,7 @@ namespace Aldanex.Gamestate
                 throw new System.InvalidOperationException("Cannot add null screen references to container");
             if (name == "")
                 throw new System.InvalidOperationException("Cannot add a nameless screen to container");
-            if (screens.ContainsKey(name))
+            if (dialogs.ContainsKey(name))
                 throw new System.InvalidOperationException("Cannot overwrite a pre existing screen in container");
             dialogs[name] = newDialog;
         }
@@ -317,7 +317,7 @@ namespace Aldanex.Gamestate
             }
             else
             {
-                if (gameInput.playerInputs.ContainsKey(LogicalGamerIndex.One))
+                if (currentScreen != null && gameInput.playerInputs.ContainsKey(LogicalGamerIndex.One))
                 {
                     // Pushes the unplugged dialog once. The name check stops repeat pushes, which
                     // would throw for a duplicate dialog.
@@ -330,7 +330,6 @@ namespace Aldanex.Gamestate
 
             if (currentScreen != null)
             {
-                // The null check comes after currentScreen has already been used above.
                 currentScreen.update(gameTime);
             }
             
