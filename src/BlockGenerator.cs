@@ -76,8 +76,9 @@ public class BlockGenerator {
         for(int j=0;j<m90;j++) {
             for (int x = 0; x < 3; x++) {
                 for (int y = 0; y < 3; y++) {
-                    // Each pass copies cell [x,y] to [y,x]; m90 sets how many passes run.
-                    temp[y, x] = newBlock[x, y];
+                    // Each pass turns the grid a quarter: cell [x,y] goes to [2-y,x]; m90 sets how
+                    // many passes run.
+                    temp[2 - y, x] = newBlock[x, y];
                 }
             }
             for (int x = 0; x < 3; x++) {
@@ -109,8 +110,8 @@ public class BlockGenerator {
         }
     }
     public void randomize3x3(Match3Piece[,] newBlock) {
-        if (rndElement.Next(0, 1) == 1) flip3x3(true,newBlock);
-        if (rndElement.Next(0, 1) == 1) flip3x3(false,newBlock);
+        if (rndElement.Next(0, 2) == 1) flip3x3(true,newBlock);
+        if (rndElement.Next(0, 2) == 1) flip3x3(false,newBlock);
         rotate3x3(rndElement.Next(0,3), newBlock);
     }
     public Match3Piece[,] generateRandom3x3() {
@@ -121,7 +122,7 @@ public class BlockGenerator {
         do {
             n = availableBlocks.ElementAt(rndElement.Next(0, availableBlocks.Count));
         } while (!n.matchable);
-        return generateRandom3x3(rndElement.Next(0,2), n);
+        return generateRandom3x3(rndElement.Next(0,3), n);
     }
 
     public Match3Piece[,] generateRandom3x3(int type, BlockInfo nBlock) {

@@ -290,7 +290,7 @@ public class Match3Piece
     { 
         moving = true;
         //time fraction times frame time times speed.. chained scalar multiple of time.
-        float delta = (int)(BLOCK_SIZE*speed/1000f * deltaT);
+        float delta = BLOCK_SIZE*speed/1000f * deltaT;
         // The offsets only ever grow, because Abs is applied to the direction. The sign comes back
         // in when the offset is multiplied by xMove or yMove at draw time.
         xOffset += delta * Math.Abs(xMove);

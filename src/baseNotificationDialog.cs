@@ -124,9 +124,8 @@ class baseNotificationDialog : Aldanex.Gamestate.GameDialog
             ret += a + "\n";
         }
 
-        // The result of Remove is discarded, so this call leaves ret as it was and the text still
-        // ends with a trailing newline.
-        ret.Remove(ret.Length - 2, 2);
+        // Drops the last line's trailing space and newline; empty text comes back empty.
+        ret = ret.TrimEnd();
 
         return ret;
     }

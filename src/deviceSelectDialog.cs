@@ -28,6 +28,7 @@ class DeviceSelectDialog : Aldanex.Gamestate.GameDialog
     private enum dialogState
     {
         askForSave,
+        askContinue,
         deviceSelection,
         selectedStorage,
         noStorage
@@ -42,7 +43,7 @@ class DeviceSelectDialog : Aldanex.Gamestate.GameDialog
         if (!Game1.instance.playerSave.HasValidStorageDevice)
         {
             theDialog = Game1.instance.pushDialog(new YesNoDialog("Are you sure you want to continue without saving?"));
-            currentState = dialogState.askForSave;
+            currentState = dialogState.askContinue;
         }
         else
         {
@@ -137,6 +138,19 @@ class DeviceSelectDialog : Aldanex.Gamestate.GameDialog
                     currentState = dialogState.deviceSelection;
                     // After this the state stays at deviceSelection until an EasyStorage event
                     // moves it on.
+                    Game1.instance.playerSave.PromptForDevice();
+                }
+                break;
+            case dialogState.askContinue:
+                // Here yes means going on without saving, and no means choosing a device again.
+                if (theDialog.result == "yes")
+                {
+                    Game1.instance.storageState = Game1.storageDeviceState.selectedNothing;
+                    currentState = dialogState.noStorage;
+                }
+                if (theDialog.result == "no")
+                {
+                    currentState = dialogState.deviceSelection;
                     Game1.instance.playerSave.PromptForDevice();
                 }
                 break;

@@ -48,10 +48,10 @@ class StarBack
              Position = new Vector2(rand.Next(0,1280),rand.Next(-720,0));
             else
                 Position = new Vector2(rand.Next(0, 1280), rand.Next(-320, 720));
-            // Distance is picked once and kept across resets, so each star keeps its size and
-            // speed; a star that draws 0 gets a new pick on the next reset.
+            // Distance is picked once, from 1 to 99, and kept across resets, so each star keeps
+            // its size and speed.
             if(distance == 0)
-                 distance = rand.Next(0,100);
+                 distance = rand.Next(1,100);
              scale = distance / 120;
              //speed in pixels per second
              speed = distance*distance*0.01f; //Arbitary function that gives pretty looking results for star fields

@@ -22,10 +22,9 @@ public static class textUtil
     {
         string fText = getValidString(spriteFont, text);
         Vector2 offset = Vector2.Zero;
-        // Offsets are measured from the original text, which can differ slightly from the width of
-        // the substituted string that is drawn.
-        offset.X = horiz?-spriteFont.MeasureString(text).X/2.0f:0.0f;
-        offset.Y = vert?-spriteFont.MeasureString(text).Y/2.0f:0.0f;
+        // Offsets are measured from the substituted string that is drawn.
+        offset.X = horiz?-spriteFont.MeasureString(fText).X/2.0f:0.0f;
+        offset.Y = vert?-spriteFont.MeasureString(fText).Y/2.0f:0.0f;
         spriteBatch.DrawString(spriteFont, fText, pos+offset, Color.White);
 
     }

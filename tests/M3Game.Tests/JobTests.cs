@@ -69,6 +69,12 @@ public class JobTests
 
             g.Press(Keys.Down, Keys.A);
             Assert.Equal("You need to be signed in with a valid account to purchase this game", g.TopText);
+            Assert.False(((baseNotificationDialog)g.TopDialog).text.EndsWith("\n"));
+            g.Press(Keys.A);
+            Assert.IsType<MainDialog>(g.TopDialog);
+
+            // A message with no text draws as well.
+            g.Screen.pushDialog(new OkDialog(""));
             g.Press(Keys.A);
             Assert.IsType<MainDialog>(g.TopDialog);
         });

@@ -114,6 +114,13 @@ public class LevelRuleTests
             Assert.True(level.setCollisionGrid(5, 5, first));
             Assert.False(level.setCollisionGrid(5, 5, second));
             Assert.False(level.passable(5, 5));
+
+            // A swap ends in its new cell at short frame times too.
+            Match3Piece mover = level.getGameGrid(6, 4);
+            mover.moveTo(7, 4, false);
+            for (int i = 0; i < 100; i++)
+                mover.update(3, level);
+            Assert.Equal(7, mover.gridX);
         });
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Aldanex.GUI.Modifiers;
 using Aldanex.Input;
 using Match3Game.GUI;
@@ -46,6 +47,18 @@ public class RuleTests
 
         gen.updateAvailableBlocks("normal", null);
         Assert.Null(gen.generateRandom());
+
+        // A 3x3 block comes out in all eight of its turns and mirror images.
+        HashSet<string> seen = new HashSet<string>();
+        for (int i = 0; i < 200; i++)
+        {
+            Match3Piece[,] block = new Match3Piece[3, 3];
+            for (int c = 0; c < 9; c++)
+                block[c % 3, c / 3] = new Match3Piece(new BlockInfo("t", c.ToString(), 1));
+            gen.randomize3x3(block);
+            seen.Add(string.Concat(block.Cast<Match3Piece>().Select(p => p.data.name)));
+        }
+        Assert.Equal(8, seen.Count);
     }
 
     [Fact]

@@ -43,6 +43,8 @@ namespace Match3Game.GUI
                     throw new InvalidOperationException("Cannot set a max value of < 1");
                 }
                 this._maxVal = value;
+                // Progress above the new maximum is brought down to it.
+                this._progress = (int)MathHelper.Clamp(_progress, 0, value);
                 recalcRects();
             }
         }
