@@ -125,13 +125,11 @@ public class Level
         collisionGrid = new Match3Piece[LEVEL_WIDTH,LEVEL_HEIGHT];
         gameGrid = new Match3Piece[LEVEL_WIDTH,LEVEL_HEIGHT];
         levelData = new blockInfo[LEVEL_WIDTH, LEVEL_HEIGHT];
-        // The loop variable named y runs across the width here, so indices go [x, y] despite the
-        // names.
-        for (int y = 0; y < LEVEL_WIDTH; y++)
+        for (int x = 0; x < LEVEL_WIDTH; x++)
         {
-            for (int cy = 0; cy < LEVEL_HEIGHT; cy++)
+            for (int y = 0; y < LEVEL_HEIGHT; y++)
             {
-                levelData[y, cy] = new blockInfo();
+                levelData[x, y] = new blockInfo();
             }
         }
         reserves = new Match3Piece[LEVEL_WIDTH];
