@@ -905,7 +905,7 @@ public class Level
             gameGrid = new Match3Piece[LEVEL_WIDTH,LEVEL_HEIGHT];
             foreach (Match3Piece p in gamePieces)
             {
-                p.update((int)gameTime.ElapsedGameTime.Milliseconds, this);
+                p.update(gameTime.ElapsedGameTime.Milliseconds, this);
             }
 
 
@@ -933,7 +933,7 @@ public class Level
                 {
                     for (int i = 0; i < LEVEL_WIDTH; i++)
                     {
-                        reserves[i].update((int)gameTime.ElapsedGameTime.Milliseconds, this);						
+                        reserves[i].update(gameTime.ElapsedGameTime.Milliseconds, this);						
 				
                         // A reserve that has moved onto the board, with gridY 0 or more, joins the
                         // live pieces. A fresh reserve is then made above that column, so every

@@ -37,8 +37,8 @@ class OptionsDialog : GameDialog
         tMenu.onShow();
         yesNo = null;
 
-        (tMenu.getItem("Music") as sliderMenuItem).setPos((int)(Aldanex.Audio.Instance.Manager.musicVolume / 10));
-        (tMenu.getItem("Sound") as sliderMenuItem).setPos((int)(Aldanex.Audio.Instance.Manager.soundVolume / 10));
+        (tMenu.getItem("Music") as sliderMenuItem).setPos(Aldanex.Audio.Instance.Manager.musicVolume / 10);
+        (tMenu.getItem("Sound") as sliderMenuItem).setPos(Aldanex.Audio.Instance.Manager.soundVolume / 10);
     }
 
      protected override void onHide()

@@ -425,7 +425,7 @@ namespace Aldanex.Components
             // once cueTime is above 0.
             if (!cueDelays.ContainsKey(sound))
             {
-                cueDelays[sound] = (long)0;
+                cueDelays[sound] = 0;
             }
             // Strictly less, so a sound may repeat only after its delay has fully passed, counted
             // in Update game time.
@@ -435,7 +435,7 @@ namespace Aldanex.Components
                 con.Play();
                 cCount++;
                 // Example: cueTime 5000, delay 300 blocks this sound until cueTime exceeds 5300.
-                cueDelays[sound] = cueTime + (int)delayMills;
+                cueDelays[sound] = cueTime + delayMills;
             }
         }
 

@@ -107,12 +107,12 @@ namespace Aldanex.GUI {
             if (action == MenuAction.left) {
                 // Left and right step by one and clamp to 0 to 10; the sound plays only when the
                 // value actually changes.
-                int newPos = (int)MathHelper.Clamp(sliderPos - 1,0,10);
+                int newPos = MathHelper.Clamp(sliderPos - 1,0,10);
                 if(newPos != sliderPos) Aldanex.Audio.Instance.Manager.playSound("menuSelect", 100);
                 sliderPos = newPos;
             }
             if (action == MenuAction.right) {
-                int newPos = (int)MathHelper.Clamp(sliderPos + 1, 0, 10);
+                int newPos = MathHelper.Clamp(sliderPos + 1, 0, 10);
                 if (newPos != sliderPos) Aldanex.Audio.Instance.Manager.playSound("menuSelect", 100);
                 sliderPos = newPos;
             }

@@ -44,7 +44,7 @@ namespace Match3Game.GUI
                 }
                 this._maxVal = value;
                 // Progress above the new maximum is brought down to it.
-                this._progress = (int)MathHelper.Clamp(_progress, 0, value);
+                this._progress = MathHelper.Clamp(_progress, 0, value);
                 recalcRects();
             }
         }
@@ -57,7 +57,7 @@ namespace Match3Game.GUI
             set
             {
                 // Progress is clamped to 0..maxVal, so the fill never passes the end of the gauge.
-                this._progress = (int)MathHelper.Clamp(value, 0, maxVal);
+                this._progress = MathHelper.Clamp(value, 0, maxVal);
                 recalcRects();
             }
         }
