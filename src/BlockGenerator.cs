@@ -51,8 +51,7 @@ public class BlockGenerator {
         int rnd = rndElement.Next(0, availableBlocks.Count);
         // Each piece gets its own clone, so changing one piece's data does not affect the shared
         // BlockInfo.
-        Match3Piece n = new Match3Piece(availableBlocks.ElementAt(rnd).Clone());
-        return n;
+        return new Match3Piece(availableBlocks.ElementAt(rnd).Clone());
     }
     protected bool checkSiblings3x3(BlockInfo cBlock, int x, int y, Match3Piece[,] block) {
         // Compares by reference against the four direct neighbours in the 3x3 grid; diagonals are
@@ -160,8 +159,7 @@ public class BlockGenerator {
     public Match3Piece createNew(string name) {
         foreach (BlockInfo n in availableBlocks) {
             if (n.name == name) {
-                Match3Piece ret = new Match3Piece(n.Clone());
-                return ret;
+                return new Match3Piece(n.Clone());
             }
         }
         // Only tiles whose weight put them in the available list can be found by name.

@@ -396,10 +396,9 @@ public class Level
 
     public bool loadLevelData(string fileName)
     {
-        blockInfo[] newLevelData = new blockInfo[LEVEL_HEIGHT * LEVEL_WIDTH];
         XmlSerializer x = new XmlSerializer(typeof(blockInfo[]));
         TextReader reader = new StreamReader(Path.Combine("Content", fileName.Replace('\\', '/')));
-        newLevelData = (blockInfo[])x.Deserialize(reader);
+        blockInfo[] newLevelData = (blockInfo[])x.Deserialize(reader);
         reader.Close();
 
         for (int i = 0; i < LEVEL_WIDTH; i++)

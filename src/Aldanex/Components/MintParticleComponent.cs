@@ -109,8 +109,7 @@ namespace Aldanex.Components
             pRenderer = new SpriteBatchRenderer { GraphicsDeviceService = (IGraphicsDeviceService)Game.Services.GetService(typeof(IGraphicsDeviceService)) };
             pRenderer.LoadContent(Game.Content);
 
-            ParticleEffect effect = new ParticleEffect();
-            effect = Game.Content.Load<ParticleEffect>(@"Shared\Particles\blockExplodeGravity");
+            ParticleEffect effect = Game.Content.Load<ParticleEffect>(@"Shared\Particles\blockExplodeGravity");
             effect.LoadContent(Game.Content);
             effect.Initialise();
             // Only "explode" is registered. createEffect throws for any other name, and initPool

@@ -87,8 +87,7 @@ namespace Aldanex.GUI {
             if (File.Exists(Path.Combine(content.RootDirectory, fileName + "_sel.xnb").Replace('\\', '/'))) {
                 _sliderSel = content.Load<Texture2D>(fileName + "_sel");
             }
-            sliderMenuItem sMI = new sliderMenuItem(_back, _left, _right, _slider, _sliderSel, text);
-            return sMI;
+            return new sliderMenuItem(_back, _left, _right, _slider, _sliderSel, text);
         }
 
         public void reset() {

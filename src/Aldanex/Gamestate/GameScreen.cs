@@ -110,8 +110,7 @@ namespace Aldanex.Gamestate
                 throw new System.InvalidOperationException("Gamedialog does not exist with name: " + dialog);
 
             bool found = false;
-            int regBack = 0;
-            regBack = activeDialogs.Count - 1;
+            int regBack = activeDialogs.Count - 1;
             while(regBack >= 0)
             {
                 if (d == activeDialogs[regBack])

@@ -43,7 +43,7 @@ namespace Aldanex.GUI.Modifiers
             float diff = gameTime.ElapsedGameTime.Milliseconds * degPerCycle;
 
             // Wrapping at 360 keeps the angle small, so float precision holds up during long runs.
-            currentAngle = 0 + ((currentAngle + diff) % 360);
+            currentAngle = (currentAngle + diff) % 360;
         }
 
         public Rectangle scaledRect(Vector2 pos, int width, int height, bool center)
