@@ -53,7 +53,7 @@ class GameCompleteDialog : GameDialog
     {
         spriteBatch.Begin();
         // Tints the whole screen navy behind the panel.
-        spriteBatch.Draw(backGround, new Rectangle(0, 0, 1280, 720), null, Color.Navy);
+        spriteBatch.Draw(backGround, new Rectangle(0, 0, MintGame.SCREENW, MintGame.SCREENH), null, Color.Navy);
 
         spriteBatch.Draw(backGround, menuRect, null, Color.White);
         spriteBatch.Draw(dialog, new Vector2(315.0f, 85.0f), Color.White);

@@ -156,7 +156,7 @@ class MapScreen : GameScreen {
     public override void draw() {
         base.draw();
         spriteBatch.Begin();
-        spriteBatch.Draw(treasureMap, new Rectangle(0,0,1280,720), Color.White);
+        spriteBatch.Draw(treasureMap, new Rectangle(0, 0, MintGame.SCREENW, MintGame.SCREENH), Color.White);
         spriteBatch.End();
         // The scissor state is saved so the clip can be put back before the title and level name
         // are drawn.

@@ -76,7 +76,7 @@ class NagDialog : GameDialog {
     public override void Draw(SpriteBatch spriteBatch) {
         spriteBatch.Begin();
         // A full-screen navy-tinted backdrop is drawn behind the dialog image.
-        spriteBatch.Draw(backGround, new Rectangle(0, 0, 1280, 720), null, Color.Navy);
+        spriteBatch.Draw(backGround, new Rectangle(0, 0, MintGame.SCREENW, MintGame.SCREENH), null, Color.Navy);
         spriteBatch.Draw(dialog, new Vector2(315,85), Color.White);
         spriteBatch.End();
     }

@@ -102,7 +102,7 @@ class OptionsDialog : GameDialog
     public override void Draw(SpriteBatch spriteBatch)
     {
         spriteBatch.Begin();
-        spriteBatch.Draw(backGround, new Rectangle(0, 0, 1280, 720), null, Color.Navy);
+        spriteBatch.Draw(backGround, new Rectangle(0, 0, MintGame.SCREENW, MintGame.SCREENH), null, Color.Navy);
         spriteBatch.Draw(backGround, menuRect, null, Color.White);
         spriteBatch.DrawString(hudFont, "OPTIONS", new Vector2(465, 136), Color.White);
         

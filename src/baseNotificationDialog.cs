@@ -150,7 +150,7 @@ class baseNotificationDialog : Aldanex.Gamestate.GameDialog
         spriteBatch.Begin();
 
         // This tints the whole 1280x720 screen behind the dialog panel.
-        spriteBatch.Draw(backGround, new Rectangle(0, 0, 1280, 720), null, Color.Navy);
+        spriteBatch.Draw(backGround, new Rectangle(0, 0, MintGame.SCREENW, MintGame.SCREENH), null, Color.Navy);
 
         spriteBatch.Draw(backGround, menuRect, null, Color.White);
 

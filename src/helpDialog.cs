@@ -47,7 +47,7 @@ class HelpDialog : GameDialog
     {
         spriteBatch.Begin();
 
-        spriteBatch.Draw(backGround, new Rectangle(0, 0, 1280, 720), null, Color.Navy);
+        spriteBatch.Draw(backGround, new Rectangle(0, 0, MintGame.SCREENW, MintGame.SCREENH), null, Color.Navy);
         spriteBatch.Draw(backGround, menuRect, null, Color.White);
         spriteBatch.Draw(dialog, new Vector2(315, 85), Color.White);
 

@@ -122,7 +122,7 @@ class PauseDialog : GameDialog
     {
         spriteBatch.Begin();
 
-        spriteBatch.Draw(backGround, new Rectangle(0,0,1280,720), null, Color.Navy);
+        spriteBatch.Draw(backGround, new Rectangle(0, 0, MintGame.SCREENW, MintGame.SCREENH), null, Color.Navy);
         spriteBatch.Draw(backGround, menuRect, null, Color.White);
         spriteBatch.DrawString(hudFont, "PAUSED",
             new Vector2(465, 106), Color.White);

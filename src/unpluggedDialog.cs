@@ -23,7 +23,7 @@ class UnpluggedDialog : GameDialog
     public UnpluggedDialog()
     {
         this.position = new Vector2(0.0f, 0.0f);
-        this.size = new Vector2(1280, 720);
+        this.size = new Vector2(MintGame.SCREENW, MintGame.SCREENH);
     }
 
     public override void LoadContent(ContentManager content)

@@ -347,7 +347,7 @@ namespace Aldanex.Gamestate
                 if (safeZone != null)
                 {
                     c.Begin();
-                    c.Draw(safeZone, new Rectangle(0, 0, 1280, 720), Color.White);
+                    c.Draw(safeZone, new Rectangle(0, 0, SCREENW, SCREENH), Color.White);
                     c.End();
                 }
             }
