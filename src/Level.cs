@@ -78,8 +78,6 @@ public class Level
     private bool forceCheck;
     private int levelCountdown;
 
-    private Random theRand;
-
     private Cursor cursor;
     private int cursorX {
         get { return cursor.posX; }
@@ -153,7 +151,6 @@ public class Level
         possibleMoves = new List<gameMove>();
 
         levelCountdown = -1;
-        theRand = new Random();
         theHint = new hint();
         this.baseHintTime = 10000;
         this.hintTimer = baseHintTime;
@@ -954,9 +951,6 @@ public class Level
                 if (hintTimer <= 0 && theHint.cDir == direction.none && possibleMoves.Count > 0)
                 {
                     hintTimer = 0;
-                    // i is picked but never used below. The hint always shows the first move
-                    // found.
-                    int i = theRand.Next(possibleMoves.Count - 1);
                     theHint.cDir = possibleMoves[0].dir;
                     theHint.gridX = possibleMoves[0].x;
                     theHint.gridY = possibleMoves[0].y;
